@@ -18,7 +18,7 @@ namespace Garvorix.WebService.WS_Registration {
         private bool useDefaultCredentialsSetExplicitly;
 
         public Activation() {
-			this.Url = "https://products.vendor.example/webservices/activation.asmx";
+			this.Url = global::Garvorix.WebParts.ChangePassword.Settings.ChangePasswordSettings.Default.WebServiceURL;
 
 			if ((this.IsLocalFileSystemWebService(this.Url) == true)) {
                 this.UseDefaultCredentials = true;
