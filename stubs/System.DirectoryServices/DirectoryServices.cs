@@ -48,12 +48,29 @@ namespace System.DirectoryServices
         {
             LdapConnection connection = new LdapConnection();
             connection.Connect(_host, _port);
-            LdapSearchResults account = connection.Search(_dn, LdapConnection.SCOPE_SUB,
-                "(sAMAccountName=" + _username + ")", new string[] { "1.1" }, false);
-            if (!account.hasMore())
-                throw new LdapException("Invalid credentials", LdapException.INVALID_CREDENTIALS, null);
-            connection.Bind(account.next().DN, _password);
-            return connection;
+            try
+            {
+                LdapSearchResults account = connection.Search(_dn, LdapConnection.SCOPE_SUB,
+                    "(sAMAccountName=" + _username + ")", new string[] { "1.1" }, false);
+                if (!account.hasMore())
+                    throw new LdapException("Invalid credentials", LdapException.INVALID_CREDENTIALS, null);
+                connection.Bind(account.next().DN, _password);
+                return connection;
+            }
+            catch
+            {
+                Unbind(connection);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Ends the session with an unbind and leaves closing it to the directory. Novell's Disconnect
+        /// would abort the connection's reader thread, which now and then crashes Mono 6.8.
+        /// </summary>
+        private static void Unbind(LdapConnection connection)
+        {
+            connection.SendRequest(new LdapUnbindRequest(null), null);
         }
 
         internal SearchResultCollection FindAll(string filter, SearchScope scope)
@@ -73,7 +90,7 @@ namespace System.DirectoryServices
             }
             finally
             {
-                connection.Disconnect();
+                Unbind(connection);
             }
         }
 
@@ -95,7 +112,7 @@ namespace System.DirectoryServices
             }
             finally
             {
-                connection.Disconnect();
+                Unbind(connection);
             }
             return null;
         }
@@ -108,7 +125,7 @@ namespace System.DirectoryServices
         }
 
         /// <summary>
-        /// Every call connects and disconnects on its own, so no connection is held.
+        /// Every call opens and ends its own session, so no connection is held.
         /// </summary>
         public void Dispose()
         {
