@@ -17,6 +17,7 @@ slapadd -f slapd.conf -l users.ldif
 setsid slapd -f slapd.conf -h ldap://127.0.0.1:3890/ -d none </dev/null >"$run/slapd.log" 2>&1 &
 echo $! >"$run/slapd.pid"
 
+cd "$root"
 export MONO_IOMAP=all
 setsid fastcgi-mono-server4 /applications=/:"$root/example/",/activation:"$root/stubs/Activation/" \
     /socket=tcp:127.0.0.1:9089 </dev/null >"$run/fastcgi.log" 2>&1 &
