@@ -52,9 +52,7 @@ namespace Garvorix.Tests
 
         private static string Get(string url, string user = "EXAMPLE\\jdoe")
         {
-            HttpResponseMessage response = Client(user).GetAsync(url).Result;
-            Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
-            return response.Content.ReadAsStringAsync().Result;
+            return Body(Client(user).GetAsync(url).Result);
         }
 
         private static string PostBack(string url, string user, params string[] fields)
@@ -64,9 +62,14 @@ namespace Garvorix.Tests
                 form.Add(new KeyValuePair<string, string>(hidden.Groups[1].Value, hidden.Groups[2].Value));
             for (int i = 0; i < fields.Length; i += 2)
                 form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-            HttpResponseMessage response = Client(user).PostAsync(url, new FormUrlEncodedContent(form)).Result;
-            Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
-            return response.Content.ReadAsStringAsync().Result;
+            return Body(Client(user).PostAsync(url, new FormUrlEncodedContent(form)).Result);
+        }
+
+        private static string Body(HttpResponseMessage response)
+        {
+            string body = response.Content.ReadAsStringAsync().Result;
+            Assert.True(response.IsSuccessStatusCode, body);
+            return body;
         }
 
         private static string SubmitPasswords(string user, string oldPassword, string newPassword, string confirmPassword)
