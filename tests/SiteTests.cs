@@ -99,7 +99,8 @@ namespace Garvorix.Tests
             }
             finally
             {
-                connection.Disconnect();
+                // As in the directory client stand-in: Disconnect's thread abort crashes Mono 6.8 at times.
+                connection.SendRequest(new LdapUnbindRequest(null), null);
             }
         }
 
