@@ -38,7 +38,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPWeb
+    public class SPWeb : System.IDisposable
     {
         private readonly HttpContext _context;
 
@@ -50,6 +50,13 @@ namespace Microsoft.SharePoint
         public SPUser CurrentUser
         {
             get { return new SPUser(_context.User.Identity.Name); }
+        }
+
+        /// <summary>
+        /// Nothing is opened for a web here, so nothing is released.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 

@@ -132,7 +132,7 @@ namespace System.DirectoryServices
         }
     }
 
-    public class DirectorySearcher
+    public class DirectorySearcher : IDisposable
     {
         private readonly DirectoryEntry _searchRoot;
 
@@ -154,13 +154,27 @@ namespace System.DirectoryServices
         {
             return _searchRoot.FindAll(Filter, SearchScope);
         }
+
+        /// <summary>
+        /// A searcher holds no connection, and the search root stays its caller's to dispose.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
-    public class SearchResultCollection : ReadOnlyCollectionBase
+    public class SearchResultCollection : ReadOnlyCollectionBase, IDisposable
     {
         internal void Add(SearchResult result)
         {
             InnerList.Add(result);
+        }
+
+        /// <summary>
+        /// The results are read in full before the session ends, so nothing is held.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 

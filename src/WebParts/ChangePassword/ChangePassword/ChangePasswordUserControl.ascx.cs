@@ -33,13 +33,14 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
 
                 //get the login name of user and remove domain name from begining.
                 string userName = web.CurrentUser.LoginName;
+                web.Dispose();
                 // Keeps only the part after the first backslash, e.g. "CORP\jdoe" gives pos 5 and
                 // "jdoe". With no backslash, IndexOf returns -1, pos is 0 and the whole name is
                 // kept.
                 int pos = userName.IndexOf("\\") + 1;
                 userName = userName.Substring(pos);
 
-                DirectoryEntry newDir = new DirectoryEntry("LDAP://" + WebPart.LDAPAddress, userName, txtOldPassword.Text.Trim(), AuthenticationTypes.Secure);
+                DirectoryEntry newDir = new DirectoryEntry("LDAP://" + WebPart.LDAPAddress, userName, txtOldPassword.Text, AuthenticationTypes.Secure);
 
                 DirectorySearcher search = new DirectorySearcher(newDir);
                 // The account name is escaped so characters in it cannot change the shape of the
@@ -64,7 +65,9 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
                             try
                             {
                                 //this will link us to dirrectory object
-                                newDir = result.GetDirectoryEntry();
+                                DirectoryEntry entry = result.GetDirectoryEntry();
+                                newDir.Dispose();
+                                newDir = entry;
                             }
                             catch (Exception ex)
                             {
@@ -92,6 +95,7 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
                     {
                         lblMessage.Text = "User not found or bad password";
                     }
+                    results.Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -99,6 +103,8 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
                     // happens when FindAll first contacts the directory.
                     lblMessage.Text = "Invalid Login Credentials - " + ex.Message;
                 }
+                search.Dispose();
+                newDir.Dispose();
             }
 
             // The message row is shown only if some path set text, so a page that fails validation

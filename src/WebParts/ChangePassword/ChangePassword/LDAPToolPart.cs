@@ -138,8 +138,9 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
         }
 
         /// <summary>
-        /// Copies the trimmed box values onto the part. Returning true tells the editor zone the
-        /// changes were applied.
+        /// Copies the trimmed box values onto the part. The password box posts back empty unless it
+        /// is retyped, so an empty one keeps the stored password. Returning true tells the editor
+        /// zone the changes were applied.
         /// </summary>
         public override bool ApplyChanges()
         {
@@ -149,7 +150,7 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
             {
                 part.LDAPAddress = _txtLDAPAddress.Text.Trim();
                 part.LDAPUsername = _txtLDAPUsername.Text.Trim();
-                part.LDAPPassword = _txtLDAPPassword.Text.Trim();
+                if (_txtLDAPPassword.Text.Trim() != string.Empty) part.LDAPPassword = _txtLDAPPassword.Text.Trim();
             }
 
             return true;
@@ -211,12 +212,14 @@ namespace Garvorix.WebParts.ChangePassword.ChangePassword
                         _lblMsg.Style["color"] = "red";
                         _lblMsg.Text = "&nbsp;<B>Failed</B><BR>User not found or bad password! <BR><BR>";
                     }
+                    results.Dispose();
                 }
-                catch
+                catch (Exception ex)
                 {
                     _lblMsg.Style["color"] = "red";
-                    _lblMsg.Text = "&nbsp;<B>Failed</B><BR>Incorrect Login Credentials! <BR><BR>";
+                    _lblMsg.Text = "&nbsp;<B>Failed</B><BR>Incorrect Login Credentials! " + ex.Message + "<BR><BR>";
                 }
+                search.Dispose();
             }
         }
 
